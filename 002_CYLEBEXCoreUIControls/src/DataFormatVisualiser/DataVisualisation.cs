@@ -225,7 +225,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                     // disposed once drawn.
                     Font watermarkFont = AppropriateFont(e.Graphics, 8, 200, Bounds.Size, WatermarkText, waterMarkFont, format, out extent);
                     using (watermarkFont)
-                        e.Graphics.DrawString(WatermarkText, watermarkFont, brush, Bounds.X + (Bounds.Width - extent.Width) / 2, Bounds.Y + (Bounds.Height - extent.Height) / 2, format);
+                        e.Graphics.DrawString(WatermarkText, watermarkFont, brush, (Width - extent.Width) / 2, (Height - extent.Height) / 2, format);
                 }
             }
         }
@@ -313,6 +313,8 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                             g.FillRectangle(_valueBrushes[s], pos);
                         else
                             g.FillRectangle(_maskBrushes[s], pos);
+                        if (s == _selectedSignal)
+                            g.DrawRectangle(Pens.Black, pos.X, pos.Y, pos.Width, pos.Height);
                         //Draw direction arrow
                         if (s.GetSignalIndex((uint)i) == 0)
                         {
