@@ -40,42 +40,11 @@ namespace Cylebex.Tools.DbcAutoDoc
                 }
                 else
                 {
-                    inputDbcFile = args[0];
-
-                    if (args.Length == 1)
-                        outputFileName = Path.Combine(Path.GetDirectoryName(inputDbcFile), Path.GetFileNameWithoutExtension(inputDbcFile) + ".html");
-                    else
-                        outputFileName = args[1];
-
                     //Do the console
-                    if (!File.Exists(inputDbcFile))
-                    {
-                        throw new Exception("Cannot find the specified input path - " + inputDbcFile);
-                    }
-                    // The stylesheet is looked up next to the executable, not in the working
-                    // directory, so the tool runs from any folder.
-                    if (!File.Exists(appPath + "\\" + transformFile))
-                    {
-                        throw new Exception("Cannot find the transform file, " + transformFile);
-                    }
-
-                    InterfaceDiscovery.InitialiseAvailableConverters();
-                    // Both reader and writer are looked up with the same converter key; a null
-                    // result means no loaded converter accepts this file.
-                    IDataReader dbcReader = InterfaceDiscovery.GetValidDataReader("755BC705-AE99-4f50-A3EF-DC75A3F99C54", inputDbcFile);
-                    if (dbcReader == null)
-                    {
-                        throw new Exception("Couldn't find a data reader for " + inputDbcFile + ". Invalid file format.");
-                    }
-                    dbcReader.FileName = inputDbcFile;
-                    IDataWriter tmpSdfTranslator = InterfaceDiscovery.GetValidDataWriter("755BC705-AE99-4f50-A3EF-DC75A3F99C54", "temp.sdf");
-                    if (tmpSdfTranslator == null)
-                    {
-                        throw new Exception("Couldn't create intermediary SDF converter. Ensure the SDF plugin is available.");
-                    }
-                    tmpSdfTranslator.FileName = "temp.sdf";
-
-                    DoTransform(ref dbcReader, ref tmpSdfTranslator);
+                    if (args.Length == 1)
+                        GenerateDocumentation(args[0], DefaultOutputFileName(args[0]));
+                    else
+                        GenerateDocumentation(args[0], args[1]);
 
                     Console.WriteLine("Transform successful");
                 }
@@ -84,6 +53,53 @@ namespace Cylebex.Tools.DbcAutoDoc
             {
                 WriteErrorMessage(ex.Message);
             }
+        }
+
+        /// <summary>
+        /// The page's default path: the input's folder and name, with .html.
+        /// </summary>
+        internal static string DefaultOutputFileName(string inputFile)
+        {
+            return Path.Combine(Path.GetDirectoryName(inputFile), Path.GetFileNameWithoutExtension(inputFile) + ".html");
+        }
+
+        /// <summary>
+        /// The conversion that the console and MainForm share: writes the page for the .dbc
+        /// inputFile to outputFile, or throws with what went wrong.
+        /// </summary>
+        internal static void GenerateDocumentation(string inputFile, string outputFile)
+        {
+            inputDbcFile = inputFile;
+            outputFileName = outputFile;
+
+            if (!File.Exists(inputDbcFile))
+            {
+                throw new Exception("Cannot find the specified input path - " + inputDbcFile);
+            }
+            // The stylesheet is looked up next to the executable, not in the working
+            // directory, so the tool runs from any folder.
+            if (!File.Exists(appPath + "\\" + transformFile))
+            {
+                throw new Exception("Cannot find the transform file, " + transformFile);
+            }
+
+            InterfaceDiscovery.InitialiseAvailableConverters();
+            // Both reader and writer are looked up with the same converter key; a null
+            // result means no loaded converter accepts this file.
+            IDataReader dbcReader = InterfaceDiscovery.GetValidDataReader("755BC705-AE99-4f50-A3EF-DC75A3F99C54", inputDbcFile);
+            if (dbcReader == null)
+            {
+                throw new Exception("Couldn't find a data reader for " + inputDbcFile + ". Invalid file format.");
+            }
+            dbcReader.FileName = inputDbcFile;
+            IDataWriter tmpSdfTranslator = InterfaceDiscovery.GetValidDataWriter("755BC705-AE99-4f50-A3EF-DC75A3F99C54", "temp.sdf");
+            if (tmpSdfTranslator == null)
+            {
+                throw new Exception("Couldn't create intermediary SDF converter. Ensure the SDF plugin is available.");
+            }
+            tmpSdfTranslator.FileName = "temp.sdf";
+
+            DoTransform(ref dbcReader, ref tmpSdfTranslator);
         }
 
         static void Application_ThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
