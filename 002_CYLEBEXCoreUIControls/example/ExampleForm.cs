@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using CYLEBEX.Core.UI.Controls;
 using CYLEBEX.Core.UI.Controls.DataFormatVisualiser;
 
 namespace CYLEBEX.Core.UI.Controls.Example
