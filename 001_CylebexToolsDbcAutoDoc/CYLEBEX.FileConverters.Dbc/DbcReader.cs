@@ -47,14 +47,14 @@ namespace CYLEBEX.FileConverters.Dbc
                         }
                         break;
                     case "BO_":
-                        message = AddItem(item, "Message", messageValues, Read(messageLine, lines, i));
+                        message = AddItem(item, "Message", messageValues, Read(messageLine, line, i));
                         described["BO_ " + message.Values["Id"]] = message;
                         break;
                     case "SG_":
-                        Match sg = Read(signalLine, lines, i);
+                        Match sg = Read(signalLine, line, i);
                         if (message == null)
                         {
-                            throw LineError(lines, i);
+                            throw LineError(line, i);
                         }
                         ObjectItem signal = AddItem(message, "Signal", signalValues, sg);
                         signal.Values["ByteOrder"] = sg.Groups[5].Value == "1" ? "Intel" : "Motorola";
@@ -85,19 +85,19 @@ namespace CYLEBEX.FileConverters.Dbc
             }
         }
 
-        private static Match Read(Regex pattern, string[] lines, int index)
+        private static Match Read(Regex pattern, string line, int index)
         {
-            Match match = pattern.Match(lines[index].Trim());
+            Match match = pattern.Match(line);
             if (!match.Success)
             {
-                throw LineError(lines, index);
+                throw LineError(line, index);
             }
             return match;
         }
 
-        private static Exception LineError(string[] lines, int index)
+        private static Exception LineError(string line, int index)
         {
-            return new FormatException("Cannot read line " + (index + 1) + " of the DBC file: " + lines[index].Trim());
+            return new FormatException("Cannot read line " + (index + 1) + " of the DBC file: " + line);
         }
 
         private static ObjectItem AddItem(ObjectItem parent, string kind, string[] names, Match values)
