@@ -66,8 +66,11 @@ namespace Cylebex.Tests
                 DataBox dataBox = new DataBox();
                 form.Controls.Add(dataBox);
                 form.Show();
+                Box(dataBox, 0).Text = "12";
                 dataBox.HardDlc = 4;
+                Box(dataBox, 1).Text = "34";
                 dataBox.DLC = 2;
+                Assert.Equal(0x1234000000000000UL, dataBox.Value);
                 Assert.True(Box(dataBox, 1).Enabled);
                 Assert.False(Box(dataBox, 2).Enabled);
                 Assert.True(Box(dataBox, 3).Visible);
@@ -93,11 +96,11 @@ namespace Cylebex.Tests
         public void DataBoxLetsOnlyHexDigitAndControlKeysThrough()
         {
             MethodInfo keyDown = typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic);
-            foreach (Keys key in new[] { Keys.D7, Keys.C, Keys.Back, Keys.G, Keys.Space })
+            foreach (Keys key in new[] { Keys.D7, Keys.C, Keys.Back, Keys.G, Keys.Space, Keys.Shift | Keys.D1 })
             {
                 KeyEventArgs press = new KeyEventArgs(key);
                 keyDown.Invoke(Box(new DataBox(), 0), new object[] { press });
-                Assert.Equal(key == Keys.G || key == Keys.Space, press.SuppressKeyPress);
+                Assert.Equal(key == Keys.G || key == Keys.Space || key == (Keys.Shift | Keys.D1), press.SuppressKeyPress);
             }
         }
 

@@ -86,8 +86,9 @@ namespace CYLEBEX.Core.UI.Controls
                 }
 
                 dlc = value;
-                // UpdateDisplay rewrites all eight boxes from the cached field, not only their
-                // enabled state.
+                // UpdateDisplay rewrites all eight boxes from the cached field, so the boxes are
+                // read into it first to keep typed edits.
+                this.value = CalculateValue();
                 UpdateDisplay();
             }
         }
@@ -108,6 +109,7 @@ namespace CYLEBEX.Core.UI.Controls
             set 
             { 
                 hardDlc = value;
+                this.value = CalculateValue();
                 UpdateDisplay();
             }
         }
@@ -237,8 +239,8 @@ namespace CYLEBEX.Core.UI.Controls
         private void UpdateDisplay()
         {
             // The boxes are rewritten from the cached field, which follows typed edits only after
-            // Value is read or an indexer setter runs. For example, 0x1122334455667788 shows 11 in
-            // byte0 and 88 in byte7.
+            // Value is read or an indexer, DLC or HardDlc setter runs. For example,
+            // 0x1122334455667788 shows 11 in byte0 and 88 in byte7.
             this.byte0.Text = ((value & 0xFF00000000000000) >> 56).ToString("X2");
             this.byte1.Text = ((value & 0xFF000000000000) >> 48).ToString("X2");
             this.byte2.Text = ((value & 0xFF0000000000) >> 40).ToString("X2");
@@ -280,8 +282,9 @@ namespace CYLEBEX.Core.UI.Controls
 		{
 			// The filter works on key codes. Digit keys and the A to F letter keys share their
 			// codes with the characters '0' to '9' and 'A' to 'F', and codes below 0x20, such as
-			// Back, Tab and Enter, count as control characters.
-			if(char.IsNumber((char)e.KeyValue))
+			// Back, Tab and Enter, count as control characters. With Shift held, a digit key types
+			// a symbol, so it is let through only without Shift.
+			if(char.IsNumber((char)e.KeyValue) && !e.Shift)
 			{
 				e.SuppressKeyPress = false;
                 return;

@@ -80,6 +80,8 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
 
         public void ClearSignals()
         {
+            foreach (Brush brush in _maskBrushes.Values) brush.Dispose();
+            foreach (Brush brush in _valueBrushes.Values) brush.Dispose();
             _signals.Clear();
             _maskBrushes.Clear();
             _valueBrushes.Clear();
@@ -128,6 +130,9 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
             //Tweakable padding amount
             byteWidth = (Width - 10f) / _frameLength;
             bitWidth = (Width - 10f) / (_frameLength * 8);
+            base.OnResize(e);
+            // The cells are laid out again from the new widths.
+            Invalidate();
         }
 
         public void SaveToFile(string filePath, int imageWidth, int imageHeight)
@@ -226,6 +231,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                     Font watermarkFont = AppropriateFont(e.Graphics, 8, 200, Bounds.Size, WatermarkText, waterMarkFont, format, out extent);
                     using (watermarkFont)
                         e.Graphics.DrawString(WatermarkText, watermarkFont, brush, (Width - extent.Width) / 2, (Height - extent.Height) / 2, format);
+                    format.Dispose();
                 }
             }
         }
@@ -369,6 +375,16 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                // The pens, fonts and signal brushes this control created.
+                thickPen.Dispose();
+                thinPen.Dispose();
+                _arrowPen.Dispose();
+                smallerFont.Dispose();
+                waterMarkFont.Dispose();
+                ClearSignals();
             }
             base.Dispose(disposing);
         }

@@ -361,7 +361,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                     uint bitIndex = this.GetBitIndex((uint)i);
                     // Bit i of Value is drawn at the position of signal bit i. The signal mask
                     // marks that position whether or not the bit is set.
-                    this._valueMask[bitIndex] = (this.Value & (1 << i)) != 0;
+                    this._valueMask[bitIndex] = (this.Value & (1UL << i)) != 0;
                     this._signalMask[bitIndex] = true;
                 }
             }
