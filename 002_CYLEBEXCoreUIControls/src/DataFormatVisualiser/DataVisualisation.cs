@@ -52,7 +52,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
         public DataVisualisation()
         {
             InitializeComponent();
-            SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint, true);
+            SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.ResizeRedraw, true);
             this.DoubleBuffered = true;
             InitialisePens();
         }
@@ -131,8 +131,6 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
             byteWidth = (Width - 10f) / _frameLength;
             bitWidth = (Width - 10f) / (_frameLength * 8);
             base.OnResize(e);
-            // The cells are laid out again from the new widths.
-            Invalidate();
         }
 
         public void SaveToFile(string filePath, int imageWidth, int imageHeight)
