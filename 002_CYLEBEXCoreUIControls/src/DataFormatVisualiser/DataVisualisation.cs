@@ -128,8 +128,8 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
         protected override void OnResize(EventArgs e)
         {
             //Tweakable padding amount
-            byteWidth = (Width - 10f) / _frameLength;
-            bitWidth = (Width - 10f) / (_frameLength * 8);
+            byteWidth = (Width - 2 * INNERPADDING_SIDE) / _frameLength;
+            bitWidth = (Width - 2 * INNERPADDING_SIDE) / (_frameLength * 8);
             base.OnResize(e);
         }
 
@@ -174,8 +174,8 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
             for (int i = 0; i < _frameLength; i++)
             {
                 //Draw Byte Level Dividers
-                float x = i * byteWidth + 5;
-                // The 5 px offset matches the left margin taken off in OnResize.
+                float x = i * byteWidth + INNERPADDING_SIDE;
+                // The offset matches the left margin taken off in OnResize.
                 e.Graphics.DrawLine(thickPen, x, 0, x, Height);
 
                 //Draw Byte Level Labels
@@ -306,11 +306,11 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                     {
                         //Calculate rendering position
                         RectangleF pos = new RectangleF();
-                        // Bit index i maps to cell i from the left. Height - 55 leaves the 35 px
-                        // top and 20 px bottom padding clear.
-                        pos.X = (bitWidth) * i + 5;
+                        // Bit index i maps to cell i from the left, clear of the top and bottom
+                        // padding.
+                        pos.X = bitWidth * i + INNERPADDING_SIDE;
                         pos.Width = bitWidth;
-                        pos.Height = Height - 55;
+                        pos.Height = Height - INNERPADDING_TOP - INNERPADDING_BOTTOM;
                         pos.Y = INNERPADDING_TOP;
                         //Render colour
                         if (bits[i])
