@@ -26,7 +26,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
         private const float INNERPADDING_SIDE = 5f;
         private const float FONTSIZE_REDUCTION = 1.0f;
         private Signal _selectedSignal;
-        private int _waterMarkAlpha = 100;
+        private int _watermarkAlpha = 100;
         private Color _watermarkColour = Color.Gray;
         /// <summary>
         /// One brush per signal, keyed by the signal itself. A signal can be added only once,
@@ -37,7 +37,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
         private Pen thickPen;
         private Pen thinPen;
         private Font smallerFont;
-        private Font waterMarkFont;
+        private Font watermarkBaseFont;
         private Pen _arrowPen = new Pen(Color.Black, 1.0f);
 
         private float byteWidth;
@@ -118,7 +118,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
             thinPen.DashPattern = new float[] { 1.0f, 3.0f };
             // These fonts follow the control's Font only as it is at construction.
             smallerFont = new Font(Font.FontFamily, Font.Size - FONTSIZE_REDUCTION);
-            waterMarkFont = new System.Drawing.Font(Font.FontFamily, Font.Size + 5f, FontStyle.Bold);
+            watermarkBaseFont = new System.Drawing.Font(Font.FontFamily, Font.Size + 5f, FontStyle.Bold);
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
         public void SaveToFile(string filePath, int imageWidth, int imageHeight)
         {
             // Save original size
-            Rectangle tmp = Bounds;
+            Rectangle originalBounds = Bounds;
 
             // The control is resized to the image size so the layout and cell widths fit the
             // bitmap. It is painted into the bitmap and then put back to its original bounds.
@@ -154,7 +154,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                     OnPaint(e);
 
                     // Restore to original settings.
-                    this.Bounds = tmp;
+                    this.Bounds = originalBounds;
                     UpdateValue();
                 }
                 // Always written as JPEG, whatever extension the path has.
@@ -184,8 +184,8 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                 e.Graphics.DrawString(i.ToString(), this.Font, Brushes.Black, textPos);
 
                 //Find the bits we are to label
-                string str1 = "";
-                string str2 = "";
+                string highBitLabel = "";
+                string lowBitLabel = "";
                 // The left end of a byte shows its highest bit and the right end its lowest.
                 // Example: byte 2 reads 23 to 16 under Intel. In an 8-byte frame under MotorolaB
                 // it reads 47 to 40.
@@ -193,27 +193,27 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                 {
                     case BitFormat.Intel:
                     case BitFormat.MotorolaF:
-                        str1 = (i * 8 + 7).ToString();
-                        str2 = (i * 8).ToString();
+                        highBitLabel = (i * 8 + 7).ToString();
+                        lowBitLabel = (i * 8).ToString();
                         break;
                     case BitFormat.MotorolaB:
-                        str1 = ((_frameLength-1-i) * 8 + 7).ToString();
-                        str2 = ((_frameLength-1-i) * 8).ToString();
+                        highBitLabel = ((_frameLength-1-i) * 8 + 7).ToString();
+                        lowBitLabel = ((_frameLength-1-i) * 8).ToString();
                         break;
                 }
 
                 //Draw the bit labels at both ends of the byte
-                SizeF str1Size = e.Graphics.MeasureString(str1, smallerFont);
-                SizeF str2Size = e.Graphics.MeasureString(str2, smallerFont);
-                e.Graphics.DrawString(str1, smallerFont, Brushes.Black, new PointF(x + 5, Height - (str1Size.Height + 5)));
-                e.Graphics.DrawString(str2, smallerFont, Brushes.Black, new PointF(x + byteWidth - str2Size.Width - 5, Height - (str2Size.Height + 5)));
+                SizeF highBitLabelSize = e.Graphics.MeasureString(highBitLabel, smallerFont);
+                SizeF lowBitLabelSize = e.Graphics.MeasureString(lowBitLabel, smallerFont);
+                e.Graphics.DrawString(highBitLabel, smallerFont, Brushes.Black, new PointF(x + 5, Height - (highBitLabelSize.Height + 5)));
+                e.Graphics.DrawString(lowBitLabel, smallerFont, Brushes.Black, new PointF(x + byteWidth - lowBitLabelSize.Width - 5, Height - (lowBitLabelSize.Height + 5)));
 
                 //Draw Inner Bit Divders
                 for (int j = 1; j < 8; j++)
                 {
                     // Seven inner dividers per byte, one bitWidth apart, leaving eight bit cells.
-                    float ptr = x + j * bitWidth;
-                    e.Graphics.DrawLine(thinPen, ptr, INNERPADDING_TOP, ptr, Height - INNERPADDING_BOTTOM);
+                    float dividerX = x + j * bitWidth;
+                    e.Graphics.DrawLine(thinPen, dividerX, INNERPADDING_TOP, dividerX, Height - INNERPADDING_BOTTOM);
                 }
             }
 
@@ -226,7 +226,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                     format.FormatFlags = StringFormatFlags.NoWrap;
                     // The watermark is scaled to fit the control, between 8 and 200 points. It is
                     // disposed once drawn.
-                    Font watermarkFont = AppropriateFont(e.Graphics, 8, 200, Bounds.Size, WatermarkText, waterMarkFont, format, out extent);
+                    Font watermarkFont = AppropriateFont(e.Graphics, 8, 200, Bounds.Size, WatermarkText, watermarkBaseFont, format, out extent);
                     using (watermarkFont)
                         e.Graphics.DrawString(WatermarkText, watermarkFont, brush, (Width - extent.Width) / 2, (Height - extent.Height) / 2, format);
                     format.Dispose();
@@ -279,8 +279,8 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
 
         public int WatermarkAlpha
         {
-            get { return _waterMarkAlpha; }
-            set { _waterMarkAlpha = value; Invalidate(); }
+            get { return _watermarkAlpha; }
+            set { _watermarkAlpha = value; Invalidate(); }
         }
 
         public Color WatermarkColour
@@ -381,7 +381,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                 thinPen.Dispose();
                 _arrowPen.Dispose();
                 smallerFont.Dispose();
-                waterMarkFont.Dispose();
+                watermarkBaseFont.Dispose();
                 ClearSignals();
             }
             base.Dispose(disposing);

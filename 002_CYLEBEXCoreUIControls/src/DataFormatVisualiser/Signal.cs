@@ -252,7 +252,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
         public int GetBitFormatIndex(uint bitIndex)
         {
             int index = -1;
-            uint byteindex = bitIndex / 8;
+            uint byteIndex = bitIndex / 8;
             switch (this._owner.BitFormatting)
             {
                 case BitFormat.Intel:
@@ -260,7 +260,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                     // This mirrors the bit within its byte: 0 maps to 7, 3 to 4 and 8 to 15. The
                     // mapping is its own inverse, so it converts both ways between bit number and
                     // display position.
-                    index = ((8 * ((int)byteindex + 1)) - 1) - (int)(bitIndex - ((int)byteindex * 8));
+                    index = ((8 * ((int)byteIndex + 1)) - 1) - (int)(bitIndex - ((int)byteIndex * 8));
                     break;
                 case BitFormat.MotorolaB:
                     // This reverses across the whole frame, so FrameLength 8 maps bit 0 to 63.
