@@ -146,14 +146,14 @@ namespace CYLEBEX.Core.UI.Controls
             // byte0 lands in the top byte. Boxes 12 34 00 00 00 00 00 AB give 0x12340000000000AB.
             // MaxLength 2 keeps each part at or below 0xFF, so the shifted bytes never overlap.
             ulong value = 0;
-            value |= ((ulong)ulong.Parse(this.byte0.Text, System.Globalization.NumberStyles.HexNumber) << 56);
-            value |= ((ulong)ulong.Parse(this.byte1.Text, System.Globalization.NumberStyles.HexNumber) << 48);
-            value |= ((ulong)ulong.Parse(this.byte2.Text, System.Globalization.NumberStyles.HexNumber) << 40);
-            value |= ((ulong)ulong.Parse(this.byte3.Text, System.Globalization.NumberStyles.HexNumber) << 32);
-            value |= ((ulong)ulong.Parse(this.byte4.Text, System.Globalization.NumberStyles.HexNumber) << 24);
-            value |= ((ulong)ulong.Parse(this.byte5.Text, System.Globalization.NumberStyles.HexNumber) << 16);
-            value |= ((ulong)ulong.Parse(this.byte6.Text, System.Globalization.NumberStyles.HexNumber) << 8);
-            value |= (ulong)ulong.Parse(this.byte7.Text, System.Globalization.NumberStyles.HexNumber);
+            value |= (ulong.Parse(this.byte0.Text, System.Globalization.NumberStyles.HexNumber) << 56);
+            value |= (ulong.Parse(this.byte1.Text, System.Globalization.NumberStyles.HexNumber) << 48);
+            value |= (ulong.Parse(this.byte2.Text, System.Globalization.NumberStyles.HexNumber) << 40);
+            value |= (ulong.Parse(this.byte3.Text, System.Globalization.NumberStyles.HexNumber) << 32);
+            value |= (ulong.Parse(this.byte4.Text, System.Globalization.NumberStyles.HexNumber) << 24);
+            value |= (ulong.Parse(this.byte5.Text, System.Globalization.NumberStyles.HexNumber) << 16);
+            value |= (ulong.Parse(this.byte6.Text, System.Globalization.NumberStyles.HexNumber) << 8);
+            value |= ulong.Parse(this.byte7.Text, System.Globalization.NumberStyles.HexNumber);
             return value;
         }
 
@@ -173,21 +173,21 @@ namespace CYLEBEX.Core.UI.Controls
                 switch (index)
                 {
                     case 0:
-                        return (byte)byte.Parse(this.byte0.Text, System.Globalization.NumberStyles.HexNumber);
+                        return byte.Parse(this.byte0.Text, System.Globalization.NumberStyles.HexNumber);
                     case 1:
-                        return (byte)byte.Parse(this.byte1.Text, System.Globalization.NumberStyles.HexNumber);
+                        return byte.Parse(this.byte1.Text, System.Globalization.NumberStyles.HexNumber);
                     case 2:
-                        return (byte)byte.Parse(this.byte2.Text, System.Globalization.NumberStyles.HexNumber);
+                        return byte.Parse(this.byte2.Text, System.Globalization.NumberStyles.HexNumber);
                     case 3:
-                        return (byte)byte.Parse(this.byte3.Text, System.Globalization.NumberStyles.HexNumber);
+                        return byte.Parse(this.byte3.Text, System.Globalization.NumberStyles.HexNumber);
                     case 4:
-                        return (byte)byte.Parse(this.byte4.Text, System.Globalization.NumberStyles.HexNumber);
+                        return byte.Parse(this.byte4.Text, System.Globalization.NumberStyles.HexNumber);
                     case 5:
-                        return (byte)byte.Parse(this.byte5.Text, System.Globalization.NumberStyles.HexNumber);
+                        return byte.Parse(this.byte5.Text, System.Globalization.NumberStyles.HexNumber);
                     case 6:
-                        return (byte)byte.Parse(this.byte6.Text, System.Globalization.NumberStyles.HexNumber);
+                        return byte.Parse(this.byte6.Text, System.Globalization.NumberStyles.HexNumber);
                     case 7:
-                        return (byte)byte.Parse(this.byte7.Text, System.Globalization.NumberStyles.HexNumber);
+                        return byte.Parse(this.byte7.Text, System.Globalization.NumberStyles.HexNumber);
                     default:
                         throw new IndexOutOfRangeException("Please specify an index between 0 and 7");
                 }

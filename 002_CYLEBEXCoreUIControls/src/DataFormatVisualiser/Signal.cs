@@ -260,7 +260,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                     // This mirrors the bit within its byte: 0 maps to 7, 3 to 4 and 8 to 15. The
                     // mapping is its own inverse, so it converts both ways between bit number and
                     // display position.
-                    index = ((8 * ((int)byteIndex + 1)) - 1) - (int)(bitIndex - ((int)byteIndex * 8));
+                    index = ((8 * ((int)byteIndex + 1)) - 1) - (int)(bitIndex - byteIndex * 8);
                     break;
                 case BitFormat.MotorolaB:
                     // This reverses across the whole frame, so FrameLength 8 maps bit 0 to 63.
@@ -299,8 +299,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                         // For MotorolaF, positions step down by one per signal bit, so the
                         // distance from the position of signal bit 0 is the signal index. With
                         // StartBit 3, bit 0 sits at 4, so position 2 is signal bit 2.
-                        uint endBitIndex = this.GetBitIndex(0);
-                        index = (int)(endBitIndex - bitIndex);
+                        index = (int)(this.GetBitIndex(0) - bitIndex);
                         break;
                 }
             }
@@ -331,8 +330,7 @@ namespace CYLEBEX.Core.UI.Controls.DataFormatVisualiser
                     byteIndex = this.GetByteIndex(0);
                     // Positions step down from the start bit's position: StartBit 3 gives 4, 3, 2,
                     // 1, 0. Signal bits past MaxBitLength wrap in uint.
-                    uint index = (byteIndex * 8) + (7 - this._startBit % 8);
-                    bitIndex = index - signalBitIndex;
+                    bitIndex = (byteIndex * 8) + (7 - this._startBit % 8) - signalBitIndex;
                     break;
             }
             return bitIndex;
